@@ -1,0 +1,102 @@
+using AstroFarm.View;
+using Shared;
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceProcess;
+using System.Text.Json;
+
+namespace AstroFarm
+{
+    class Program
+    {
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            // The flag may appear at any position, but the install folder is always read from the
+            // second argument.
+            if (args.Contains("upgrade"))
+            {
+                UpgradeApp(args);
+                return;
+            }
+
+            var app = new App();
+            app.InitializeComponent();
+            app.Run();
+        }
+
+        private static void UpgradeApp(string[] args)
+        {
+            try
+            {
+                if (args.Length >= 2)
+                {
+                    var path = args[1];
+                    // The backslash separator ties these paths to Windows.
+                    var cp = $"{path}\\appsettings.json";
+                    var np = $"{path}\\appsettings_ref.json";
+                    if (File.Exists(cp) && File.Exists(np))
+                    {
+                        var json = File.ReadAllText(cp);
+                        var currentConfig = JsonSerializer.Deserialize<JsonElement>(json);
+                        // GetProperty throws when the file has no Settings object; the outer catch
+                        // then ends the upgrade silently with nothing written.
+                        currentConfig = currentConfig.GetProperty("Settings");
+                        var cs = JsonSerializer.Deserialize<Settings>(currentConfig.ToString());
+
+                        json = File.ReadAllText(np);
+                        var newConfig = JsonSerializer.Deserialize<JsonElement>(json);
+                        newConfig = newConfig.GetProperty("Settings");
+                        var ns = JsonSerializer.Deserialize<Settings>(newConfig.ToString());
+
+                        // Only these four fields carry over; every other setting takes the value
+                        // shipped in the reference file.
+                        CopyValues(cs, ns);
+                        // The merged settings go into the reference file first, so the copy below
+                        // replaces appsettings.json with the merged result.
+                        Utility.Save(ns, np);
+                        File.Copy(np, cp, true);
+
+                        // Uses the old settings, which hold the same four carried values as the
+                        // merged ones.
+                        CheckService(cs);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private static void CopyValues(Settings source, Settings destination)
+        {
+            if (source != null && destination != null)
+            {
+                destination.Server = source.Server;
+                destination.AccessToken = source.AccessToken;
+                destination.ADBPath = source.ADBPath;
+                destination.Enable = source.Enable;
+            }
+        }
+        private static void CheckService(Settings appSettings)
+        {
+            try
+            {
+                // The service is started only when server, token and ADB path are all non-blank;
+                // Enable is not checked. A start failure, such as an already running service, is
+                // ignored.
+                if (appSettings != null && !string.IsNullOrWhiteSpace(appSettings.Server) && !string.IsNullOrWhiteSpace(appSettings.AccessToken) && !string.IsNullOrWhiteSpace(appSettings.ADBPath))
+                {
+                    using (var sc = new ServiceController("AstroFarm"))
+                    {
+                        sc.Start();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
