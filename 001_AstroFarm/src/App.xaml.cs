@@ -48,6 +48,8 @@ namespace AstroFarm
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
+            // The IAgent endpoint listens from here on, so the service can call back into the window.
+            _host.Start();
             //create window from the service provider
             _host.Services.GetRequiredService<MainWindow>().Show();
             base.OnStartup(e);
@@ -55,6 +57,8 @@ namespace AstroFarm
 
         protected override void OnExit(ExitEventArgs e)
         {
+            _host.StopAsync().GetAwaiter().GetResult();
+            _host.Dispose();
             base.OnExit(e);
         }
 

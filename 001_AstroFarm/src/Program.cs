@@ -1,4 +1,3 @@
-using AstroFarm.View;
 using Shared;
 using System;
 using System.IO;

@@ -49,6 +49,30 @@ namespace Shared
         }
 
         /// <summary>
+        /// The machine's id from the registry; returns null on platforms other than Windows, or when
+        /// the value cannot be read.
+        /// </summary>
+        public static string GetDeviceId()
+        {
+            string result = null;
+
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            {
+                try
+                {
+                    using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography"))
+                    {
+                        result = key?.GetValue("MachineGuid") as string;
+                    }
+                }
+                catch (Exception)
+                { }
+            }
+
+            return result;
+        }
+
+        /// <summary>
         /// Replaces only the "Settings" section and keeps every other top-level section; does
         /// nothing when the file is missing.
         /// </summary>

@@ -234,11 +234,12 @@ namespace AstroFarm.View
             if (Installed)
             {
                 // Running needs both the Windows service in the Running state and the pipe
-                // reporting true. The pipe is queried even when the first check fails. Each
-                // assignment re-sets Status, so it can briefly read Running before Stopped.
+                // reporting true; a failed pipe call (null) counts as not running. The pipe is
+                // queried even when the first check fails. Each assignment re-sets Status, so it
+                // can briefly read Running before Stopped.
                 Running = AstroFarmService != null && AstroFarmService.Status == ServiceControllerStatus.Running;
                 result = await IPC.Pipe.GetStatus();
-                Running &= result.Item1;
+                Running &= result?.Item1 == true;
             }
             if (Application.Current.MainWindow is MainWindow window)
                 window.Titlebar.UpdateStatus(Running, result?.Item2);
