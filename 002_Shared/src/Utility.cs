@@ -27,8 +27,9 @@ namespace Shared
                 {
                     string path = null;
 
-                    var objMOS = new ManagementObjectSearcher(AppConstants.ServiceQuery);
-                    foreach (var obj in objMOS.Get())
+                    using var objMOS = new ManagementObjectSearcher(AppConstants.ServiceQuery);
+                    using var services = objMOS.Get();
+                    foreach (var obj in services)
                     {
                         path = obj["PathName"] as string;
                         // Only the first match is read, since a service name is unique.
@@ -36,9 +37,9 @@ namespace Shared
                     }
                     if (!string.IsNullOrWhiteSpace(path))
                     {
-                        // PathName can be quoted or carry arguments, and GetDirectoryName sees it
-                        // as raw text.
-                        result = Path.GetDirectoryName(path) + "\\" + AppConstants.SettingsFile;
+                        // PathName is quoted when the folder holds spaces, so the quotes are trimmed
+                        // before GetDirectoryName reads it.
+                        result = Path.GetDirectoryName(path.Trim('"')) + "\\" + AppConstants.SettingsFile;
                     }
                 }
                 catch (Exception)

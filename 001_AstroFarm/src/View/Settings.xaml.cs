@@ -25,7 +25,7 @@ namespace AstroFarm.View
         /// <summary>
         /// Settings instance
         /// </summary>
-        private Shared.Settings AppSettings;
+        private Shared.Settings AppSettings = new Shared.Settings();
 
         /// <summary>
         /// Single status is used to decide visibility
