@@ -1,5 +1,6 @@
 using JKang.IpcServiceFramework.Hosting;
 using Microsoft.Extensions.Hosting;
+using Shared;
 using Shared.Interfaces;
 using System.Windows;
 using AstroFarm.IPC;
@@ -30,13 +31,13 @@ namespace AstroFarm
                 //Windows to be added here
                 services.AddSingleton<MainWindow>();
                 //Service to be added here
-                services.AddNamedPipeIpcClient<IService>("AstroFarm", "net.pipe://localhost/selriren/astrofarm");
+                services.AddNamedPipeIpcClient<IService>(AppConstants.Pipe_Name, AppConstants.Pipe_Address);
                 ///Add pipe to be used by service to communicate with UI
                 services.AddScoped<IAgent, AgentCallback>();
             }).ConfigureIpcHost(builder =>
             {
                 ///Service will connect to this pipe url to communicate with UI
-                builder.AddNamedPipeEndpoint<IAgent>("net.pipe://localhost/selriren/astrofarmui");
+                builder.AddNamedPipeEndpoint<IAgent>(AppConstants.AgentPipe_Address);
             }).Build();
 
 

@@ -14,7 +14,7 @@ namespace AstroFarm
         {
             // The flag may appear at any position, but the install folder is always read from the
             // second argument.
-            if (args.Contains("upgrade"))
+            if (args.Contains(AppConstants.UpgradeArgs))
             {
                 UpgradeApp(args);
                 return;
@@ -33,20 +33,20 @@ namespace AstroFarm
                 {
                     var path = args[1];
                     // The backslash separator ties these paths to Windows.
-                    var cp = $"{path}\\appsettings.json";
-                    var np = $"{path}\\appsettings_ref.json";
+                    var cp = $"{path}\\{AppConstants.SettingsFile}";
+                    var np = $"{path}\\{AppConstants.SettingsRefFile}";
                     if (File.Exists(cp) && File.Exists(np))
                     {
                         var json = File.ReadAllText(cp);
                         var currentConfig = JsonSerializer.Deserialize<JsonElement>(json);
                         // GetProperty throws when the file has no Settings object; the outer catch
                         // then ends the upgrade silently with nothing written.
-                        currentConfig = currentConfig.GetProperty("Settings");
+                        currentConfig = currentConfig.GetProperty(AppConstants.Settings);
                         var cs = JsonSerializer.Deserialize<Settings>(currentConfig.ToString());
 
                         json = File.ReadAllText(np);
                         var newConfig = JsonSerializer.Deserialize<JsonElement>(json);
-                        newConfig = newConfig.GetProperty("Settings");
+                        newConfig = newConfig.GetProperty(AppConstants.Settings);
                         var ns = JsonSerializer.Deserialize<Settings>(newConfig.ToString());
 
                         // Only these four fields carry over; every other setting takes the value
@@ -87,7 +87,7 @@ namespace AstroFarm
                 // ignored.
                 if (appSettings != null && !string.IsNullOrWhiteSpace(appSettings.Server) && !string.IsNullOrWhiteSpace(appSettings.AccessToken) && !string.IsNullOrWhiteSpace(appSettings.ADBPath))
                 {
-                    using (var sc = new ServiceController("AstroFarm"))
+                    using (var sc = new ServiceController(AppConstants.ServiceName))
                     {
                         sc.Start();
                     }

@@ -82,7 +82,7 @@ namespace Shared
             if (!string.IsNullOrWhiteSpace(settingsPath) && File.Exists(settingsPath))
             {
                 var json = JsonSerializer.Deserialize<JsonElement>(File.ReadAllText(settingsPath));
-                var output = json.EnumerateObject().Where(x => !x.Name.Equals("Settings"));
+                var output = json.EnumerateObject().Where(x => !x.Name.Equals(AppConstants.Settings));
                 var newSettings = JsonSerializer.Serialize(settingsObj,
                        new JsonSerializerOptions
                        {

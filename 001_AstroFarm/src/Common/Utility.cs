@@ -1,3 +1,4 @@
+using Shared;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
@@ -15,7 +16,7 @@ namespace AstroFarm.Common
             ServiceController service = null;
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-                service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == "AstroFarm");
+                service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName == AppConstants.ServiceName);
             }
             return service;
         }

@@ -74,7 +74,7 @@ namespace AstroFarm.IPC
             var factory = (Application.Current as App).GetService<IIpcClientFactory<IService>>();
             try
             {
-                client = factory.CreateClient("AstroFarm");
+                client = factory.CreateClient(AppConstants.Pipe_Name);
             }
             catch (Exception)
             {

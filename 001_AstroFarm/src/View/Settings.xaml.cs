@@ -189,7 +189,7 @@ namespace AstroFarm.View
                     // Yes passes force to the service. No stops any running service instead of
                     // leaving it as it was.
                     case ValidateResult.InUse:
-                        if (System.Windows.MessageBox.Show("This token is already in use by another contributor.\n\nDo you want to start using here?\n\nNote: This will stop existing contributor from contributing any devices.", "Token Already in Use", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
+                        if (System.Windows.MessageBox.Show(AppConstants.TokenUsedMessage, AppConstants.TokenUsedCaption, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                             await RestartService(true);
                         else
                             await StopService();
@@ -198,7 +198,7 @@ namespace AstroFarm.View
                     default:
                         Status = ServiceStatus.Invalid;
                         if (result == ValidateResult.Expired)
-                            System.Windows.MessageBox.Show("Your license has expired. Please contact your AstroFarm administrator to renew your license.", "License Expired", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            System.Windows.MessageBox.Show(AppConstants.LicenseExpiredMessage, AppConstants.LicenseExpiredCaption, MessageBoxButton.OK, MessageBoxImage.Warning);
                         break;
                 }
             }
@@ -267,7 +267,7 @@ namespace AstroFarm.View
                     // The file wraps the values in a top-level "Settings" object. A missing
                     // property throws and ends up in the message box below.
                     JsonElement json = JsonSerializer.Deserialize<JsonElement>(File.ReadAllText(path));
-                    string settings = json.GetProperty("Settings").ToString();
+                    string settings = json.GetProperty(AppConstants.Settings).ToString();
                     AppSettings = JsonSerializer.Deserialize<Shared.Settings>(settings);
                     ServerPath = AppSettings.Server;
                     AccessToken = AppSettings.AccessToken;
@@ -325,7 +325,7 @@ namespace AstroFarm.View
                     try
                     {
                         string device_id = Shared.Utility.GetDeviceId();
-                        var response = await _httpClient.GetAsync($"{ServerPath.TrimEnd('/')}/api/v1/contributors/alocation/{AccessToken}?unique_id={device_id}");
+                        var response = await _httpClient.GetAsync($"{ServerPath.TrimEnd('/')}{AppConstants.ServerDetails}{AccessToken}?{AppConstants.UniqueParam}={device_id}");
                         switch (response.StatusCode)
                         {
                             case System.Net.HttpStatusCode.OK:
