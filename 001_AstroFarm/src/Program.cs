@@ -33,33 +33,33 @@ namespace AstroFarm
                 {
                     var path = args[1];
                     // The backslash separator ties these paths to Windows.
-                    var cp = $"{path}\\{AppConstants.SettingsFile}";
-                    var np = $"{path}\\{AppConstants.SettingsRefFile}";
-                    if (File.Exists(cp) && File.Exists(np))
+                    var currentFile = $"{path}\\{AppConstants.SettingsFile}";
+                    var newFile = $"{path}\\{AppConstants.SettingsRefFile}";
+                    if (File.Exists(currentFile) && File.Exists(newFile))
                     {
-                        var json = File.ReadAllText(cp);
+                        var json = File.ReadAllText(currentFile);
                         var currentConfig = JsonSerializer.Deserialize<JsonElement>(json);
                         // GetProperty throws when the file has no Settings object; the outer catch
                         // then ends the upgrade silently with nothing written.
                         currentConfig = currentConfig.GetProperty(AppConstants.Settings);
-                        var cs = JsonSerializer.Deserialize<Settings>(currentConfig.ToString());
+                        var currentSettings = JsonSerializer.Deserialize<Settings>(currentConfig.ToString());
 
-                        json = File.ReadAllText(np);
+                        json = File.ReadAllText(newFile);
                         var newConfig = JsonSerializer.Deserialize<JsonElement>(json);
                         newConfig = newConfig.GetProperty(AppConstants.Settings);
-                        var ns = JsonSerializer.Deserialize<Settings>(newConfig.ToString());
+                        var newSettings = JsonSerializer.Deserialize<Settings>(newConfig.ToString());
 
                         // Only these four fields carry over; every other setting takes the value
                         // shipped in the reference file.
-                        CopyValues(cs, ns);
+                        CopyValues(currentSettings, newSettings);
                         // The merged settings go into the reference file first, so the copy below
                         // replaces appsettings.json with the merged result.
-                        Utility.Save(ns, np);
-                        File.Copy(np, cp, true);
+                        Utility.Save(newSettings, newFile);
+                        File.Copy(newFile, currentFile, true);
 
                         // Uses the old settings, which hold the same four carried values as the
                         // merged ones.
-                        CheckService(cs);
+                        CheckService(currentSettings);
                     }
                 }
             }

@@ -1,5 +1,4 @@
 using Shared.Interfaces;
-using System;
 using System.Windows;
 using AstroFarm.View;
 using System.Windows.Threading;
@@ -12,13 +11,13 @@ namespace AstroFarm.IPC
         {
             // The service may call back on a non-UI thread, so the view is touched only through
             // the dispatcher.
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 if (Application.Current.MainWindow is MainWindow window)
                 {
                     window.SettingsView.GetStatus();
                 }
-            }));
+            });
         }
     }
 }

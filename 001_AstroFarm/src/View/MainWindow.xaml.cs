@@ -16,14 +16,14 @@ namespace AstroFarm.View
         public bool Loading
         {
             get { return _loading; }
-            set { _loading = value; OnPropertyChanged("Loading"); }
+            set { _loading = value; OnPropertyChanged(nameof(Loading)); }
         }
 
         private bool _settings = false;
         public bool Settings
         {
             get { return _settings; }
-            set { _settings = value; OnPropertyChanged("Settings"); }
+            set { _settings = value; OnPropertyChanged(nameof(Settings)); }
         }
 
         public MainWindow()

@@ -320,12 +320,12 @@ namespace AstroFarm.View
             //validate the token by contacting the server
             if (!string.IsNullOrWhiteSpace(ServerPath) && !string.IsNullOrWhiteSpace(AccessToken) && File.Exists(ADBPath))
             {
-                using (HttpClient _httpClient = new HttpClient())
+                using (HttpClient httpClient = new HttpClient())
                 {
                     try
                     {
                         string device_id = Shared.Utility.GetDeviceId();
-                        var response = await _httpClient.GetAsync($"{ServerPath.TrimEnd('/')}{AppConstants.ServerDetails}{AccessToken}?{AppConstants.UniqueParam}={device_id}");
+                        var response = await httpClient.GetAsync($"{ServerPath.TrimEnd('/')}{AppConstants.ServerDetails}{AccessToken}?{AppConstants.UniqueParam}={device_id}");
                         switch (response.StatusCode)
                         {
                             case System.Net.HttpStatusCode.OK:
